@@ -1,3 +1,4 @@
+using MyClasses;
 using MyClasses.UI;
 using UnityEngine;
 using UnityEngine.Events;

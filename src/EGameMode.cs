@@ -1,0 +1,7 @@
+public enum EGameMode
+{
+    NONE = 0,
+    ALL_FIVES,
+    DRAW,
+    BLOCK
+}

@@ -1,0 +1,9 @@
+public enum EGameState
+{
+    NONE = 0,
+    INIT,
+    LOAD,
+    START,
+    UPDATE,
+    END
+}
