@@ -79,6 +79,7 @@ public class MainMenuScene : MyUGUIScene
                 {
                     m_Animator.SetTrigger("IsLoaded");
                 }
+                ShowRatingIfNeeded();
             }
         }
         else
@@ -87,6 +88,7 @@ public class MainMenuScene : MyUGUIScene
             {
                 m_Animator.SetTrigger("IsLoaded");
             }
+            ShowRatingIfNeeded();
         }
     }
     public override bool OnUGUIVisible()
@@ -178,6 +180,18 @@ public class MainMenuScene : MyUGUIScene
         var settings = MyUGUIManager.Instance.ShowPopup(EPopupID.SettingsPopup) as SettingsPopup;
         settings.OnUpdate -= LoadSettingStype;
         settings.OnUpdate += LoadSettingStype;
+    }
+
+    /// <summary>
+    /// Asks for a rating while the person has neither rated nor declined and has played more rounds
+    /// than when last asked to be reminded.
+    /// </summary>
+    private void ShowRatingIfNeeded()
+    {
+        if (CGameSetting.IsNeedRating())
+        {
+            MyUGUIManager.Instance.ShowPopup(EPopupID.RatingPopup);
+        }
     }
 
     public void LoadSettingStype()
