@@ -41,9 +41,43 @@ public sealed class Game : IDisposable
         return m_Output.ToString().Substring(start);
     }
 
+    /// <summary>All that the game printed so far.</summary>
+    public string Output { get { return m_Output.ToString(); } }
+
     public MyUGUIScene Scene { get { return MyUGUIManager.Instance.CurrentScene; } }
     public MyUGUIPopup Popup { get { return MyUGUIManager.Instance.Popups.LastOrDefault(); } }
     public CHost Table { get { return UnityEngine.Object.FindObjectOfType<CHost>(); } }
+    public CBoard Board { get { return UnityEngine.Object.FindObjectOfType<CBoard>(); } }
+    public CPlayer Me { get { return Table.players[0]; } }
+
+    /// <summary>
+    /// Plays the person's turn as a person would through the host: a bright tile that fits and then
+    /// the end it fits, or a face-down tile from the boneyard; else lets time pass.
+    /// </summary>
+    public void Step()
+    {
+        var table = Table;
+        if (table == null || !table.isGamePlaying || !Me.IsPlaying()) { Run("wait 0.5"); return; }
+        var tile = Me.onHand.FirstOrDefault(t => t.isFocus && Board.IsOnHandCanPlay(t));
+        if (tile == null)
+        {
+            Run(Host.Find("DominoOnDeck") != null ? "click DominoOnDeck" : "wait 0.1", "wait 0.4");
+            return;
+        }
+        var end = Board.GetAvailableDomino(tile.value).FirstOrDefault();
+        Run("click " + tile.name, "click " + (end == null ? "Board" : end.name), "wait 0.5");
+    }
+
+    /// <summary>Plays on until done holds; with continueHands, each hand's result is passed by Continue.</summary>
+    public void PlayUntil(Func<bool> done, bool continueHands = false)
+    {
+        for (int i = 0; i < 5000 && !done(); i++)
+        {
+            if (continueHands && Popup is MatchResultPopup) { Run("click ContinueButton"); }
+            else { Step(); }
+        }
+        Assert.True(done());
+    }
 
     public void Dispose()
     {
