@@ -1,0 +1,82 @@
+using System.Linq;
+using Xunit;
+
+public class SaveTests
+{
+    /// <summary>What a restored match must give back: board, hands, boneyard, scores and turn.</summary>
+    static string State(Game game)
+    {
+        var table = game.Table;
+        return string.Join(" | ",
+            string.Join(",", game.Board.playingDominoes.Select(d => d.name + "@" + d.value.anchorName)),
+            string.Join(";", table.players.Select(p => string.Join(",", p.onHand.Select(t => t.name)))),
+            string.Join(",", UnityEngine.Object.FindObjectOfType<CDeck>().dominoes.Select(d => d.GetName())),
+            table.playerScore + "-" + table.botScore, table.GetTurn());
+    }
+
+    static Game PlayAWhile()
+    {
+        var game = new Game(4);
+        game.Run("wait 3", "click DominoesAllFivesButton", "click OKButton");
+        game.PlayUntil(() => game.Board.playingDominoes.Count >= 5 && game.Me.IsPlaying());
+        return game;
+    }
+
+    [Fact]
+    public void AMatchLeftWithTheBackKeyContinuesFromItsSave()
+    {
+        using (var game = PlayAWhile())
+        {
+            var before = State(game);
+            var json = CGameSetting.LoadSaveGame(EGameMode.ALL_FIVES);
+            Assert.DoesNotContain("sprite\"", json);
+            Assert.IsType<CSaveHostData>(TinyJSON.JSON.Load(json).Make<CSaveHostData>());
+
+            game.Run("back", "click DominoesAllFivesButton");
+            Assert.IsType<MainMenuScene>(game.Scene);
+            Assert.IsType<MatchStartContinuePopup>(game.Popup);
+            game.Run("click BackButton");
+            Assert.Null(game.Popup);
+
+            game.Run("click DominoesAllFivesButton", "click StartNewButton");
+            Assert.IsType<MatchSettingsPopup>(game.Popup);
+            game.Run("click BackButton", "click ContinueButton");
+            Assert.IsType<GameAllFivesScene>(game.Scene);
+            Assert.Equal(before, State(game));
+
+            game.PlayUntil(() => game.Board.playingDominoes.Count >= 7);
+        }
+    }
+
+    [Fact]
+    public void AMatchRunningWhenTheGameEndedResumesAtOnceOnTheNextStart()
+    {
+        using (var game = PlayAWhile())
+        {
+            var before = State(game);
+            game.Restart();
+            game.Run("wait 3");
+            Assert.IsType<GameAllFivesScene>(game.Scene);
+            Assert.Equal(before, State(game));
+        }
+    }
+
+    [Fact]
+    public void ASaveOfAnEndedHandStartsANewHandWithTheScoresKept()
+    {
+        using (var game = new Game(5))
+        {
+            game.Run("wait 3", "click DominoesDrawButton", "click OKButton");
+            game.PlayUntil(() => game.Popup is MatchResultPopup);
+            Assert.Contains("\"gameState\":5", CGameSetting.LoadSaveGame(EGameMode.DRAW));
+
+            game.Restart();
+            game.Run("wait 3");
+            Assert.IsType<GameDrawScene>(game.Scene);
+            Assert.Equal(7, game.Table.playerScore);
+            Assert.Empty(game.Board.playingDominoes);
+            Assert.All(game.Table.players, p => Assert.Equal(7, p.onHand.Count));
+            Assert.Equal(14, UnityEngine.Object.FindObjectOfType<CDeck>().Count);
+        }
+    }
+}
