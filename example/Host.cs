@@ -124,7 +124,7 @@ public class Host
         var label = t.GetComponent<Text>();
         if (label != null && label.text.Length > 0) { text.Append(": \"").Append(label.text.Replace("\n", "\\n")).Append('"'); }
         var image = t.GetComponent<Image>();
-        if (image != null && image.sprite != null) { text.Append(" [").Append(image.sprite.name).Append(']'); }
+        if (image != null && image.sprite != null) { text.Append(" [").Append(image.sprite.path).Append(']'); }
         var toggle = t.GetComponent<Toggle>();
         if (toggle != null) { text.Append(toggle.isOn ? " (on)" : " (off)"); }
         text.AppendLine();

@@ -48,7 +48,7 @@ namespace UnityEngine
             var file = Path.Combine(Root, path);
             if (File.Exists(file + ".view")) { return LoadView(path); }
             if (File.Exists(file + ".txt")) { return new TextAsset { name = Path.GetFileName(path), text = File.ReadAllText(file + ".txt") }; }
-            if (s_Images.Any(ext => File.Exists(file + ext))) { return new Sprite { name = Path.GetFileName(path) }; }
+            if (s_Images.Any(ext => File.Exists(file + ext))) { return new Sprite { name = Path.GetFileName(path), path = path }; }
             return null;
         }
 

@@ -70,7 +70,11 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) { m_Seconds = seconds; }
     }
 
-    public class Sprite : Object { }
+    public class Sprite : Object
+    {
+        /// <summary>Where it was loaded from; the host prints it, as styles share file names.</summary>
+        public string path { get; internal set; }
+    }
 
     public class TextAsset : Object
     {
