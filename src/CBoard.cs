@@ -379,6 +379,8 @@ public class CBoard : MonoBehaviour, ISavableObject, IPointerEnterHandler, IPoin
 	{
 		CancelInvoke ();
 		StopAllCoroutines ();
+		// The stopped rescale can no longer clear this, so drops would stay blocked.
+		m_IsSetScale = false;
 		m_BoardRoot.localScale = Vector3.one;
 
 		// The paired i-- and i++ keep i at 0, so each pass destroys the current first child;

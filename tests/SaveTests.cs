@@ -79,4 +79,21 @@ public class SaveTests
             Assert.Equal(14, UnityEngine.Object.FindObjectOfType<CDeck>().Count);
         }
     }
+
+    [Fact]
+    public void LeavingWhileADroppedTileStillMovesLetsTheBotsOfTheNextMatchPlay()
+    {
+        using (var game = new Game(1))
+        {
+            game.Run("wait 3", "click DominoesDrawButton", "click OKButton");
+            game.PlayUntil(() => game.Me.IsPlaying() && game.Me.CheckCanPlay() && game.Board.playingDominoes.Count > 0);
+            var tile = game.Me.onHand.First(t => t.isFocus && game.Board.IsOnHandCanPlay(t));
+            game.Run("drag " + tile.name, "back", "click DominoesDrawButton", "click StartNewButton", "click OKButton");
+            Assert.False(game.Me.IsPlaying());
+
+            game.Run("wait 12");
+            Assert.Single(game.Board.playingDominoes);
+            Assert.True(game.Me.IsPlaying());
+        }
+    }
 }
