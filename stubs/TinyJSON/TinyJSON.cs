@@ -11,8 +11,6 @@ namespace TinyJSON
     {
         sealed class PublicFields : DefaultContractResolver
         {
-            public PublicFields() { DefaultMembersSearchFlags = BindingFlags.Instance | BindingFlags.Public; }
-
             protected override System.Collections.Generic.List<MemberInfo> GetSerializableMembers(System.Type objectType)
             {
                 return new System.Collections.Generic.List<MemberInfo>(objectType.GetFields(BindingFlags.Instance | BindingFlags.Public));

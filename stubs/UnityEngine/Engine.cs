@@ -142,14 +142,14 @@ namespace UnityEngine
                 foreach (var co in mb.m_Coroutines.ToArray())
                 {
                     if (mb.m_Destroyed || co.m_Done || !due(co)) { continue; }
-                    Step(co, mb);
+                    Step(co);
                 }
                 mb.m_Coroutines.RemoveAll(c => c.m_Done);
             }
         }
 
         /// <summary>Runs a coroutine to its next wait.</summary>
-        internal static void Step(Coroutine co, MonoBehaviour owner)
+        internal static void Step(Coroutine co)
         {
             Guard(() =>
             {

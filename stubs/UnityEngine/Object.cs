@@ -208,7 +208,7 @@ namespace UnityEngine
         {
             var co = new Coroutine(routine);
             m_Coroutines.Add(co);
-            Engine.Step(co, null);
+            Engine.Step(co);
             return co;
         }
 

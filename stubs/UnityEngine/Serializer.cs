@@ -7,6 +7,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 
+// Unity's serializer goes by the [Serializable] and [NonSerialized] marks that .NET calls obsolete.
+#pragma warning disable SYSLIB0050
+
 namespace UnityEngine
 {
     internal static class Serializer
