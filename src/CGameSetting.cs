@@ -213,8 +213,7 @@ public static class CGameSetting
         {
             object value = pool[0];
             pool.RemoveAt(0);
-            UnityEngine.Object unityObject = value as UnityEngine.Object;
-            if (unityObject is null || unityObject != null) { return value; }
+            if (!(value is UnityEngine.Object) || (UnityEngine.Object)value != null) { return value; }
         }
         return null;
     }
