@@ -72,7 +72,8 @@ namespace UnityEngine
             }
         }
 
-        internal static void Call(MonoBehaviour mb, string method)
+        /// <summary>Calls a method by name, non-public ones too; false when there is none.</summary>
+        internal static bool Call(MonoBehaviour mb, string method)
         {
             var type = mb.GetType();
             if (!s_Methods.TryGetValue((type, method), out var info))
@@ -83,8 +84,9 @@ namespace UnityEngine
                 }
                 s_Methods[(type, method)] = info;
             }
-            if (info == null) { return; }
+            if (info == null) { return false; }
             Guard(() => info.Invoke(mb, null));
+            return true;
         }
 
         internal static void Guard(Action action)
@@ -127,7 +129,7 @@ namespace UnityEngine
                 foreach (var inv in mb.m_Invokes.Where(i => i.Value <= Time.time + 1e-4f).ToList())
                 {
                     if (!mb.m_Invokes.Remove(inv)) { continue; }
-                    Guard(() => mb.CallInvoke(inv.Key));
+                    if (!Call(mb, inv.Key)) { Debug.Log("Trying to Invoke method: " + mb.GetType().Name + "." + inv.Key + " couldn't be called."); }
                 }
             }
             Resume(all, co => !(co.m_Wait is WaitForFixedUpdate) && co.m_WaitUntil <= Time.time + 1e-4f);

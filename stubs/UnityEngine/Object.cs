@@ -228,15 +228,5 @@ namespace UnityEngine
             foreach (var co in m_Coroutines) { co.m_Done = true; }
             m_Coroutines.Clear();
         }
-
-        internal void CallInvoke(string methodName)
-        {
-            for (var t = GetType(); t != null; t = t.BaseType)
-            {
-                var m = t.GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
-                if (m != null) { m.Invoke(this, null); return; }
-            }
-            Debug.Log("Trying to Invoke method: " + GetType().Name + "." + methodName + " couldn't be called.");
-        }
     }
 }
