@@ -56,6 +56,14 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>Awakes or stops what an object's change of activeInHierarchy reaches.</summary>
+        internal static void ActiveChanged(GameObject root, bool wasActive)
+        {
+            bool isActive = root.activeInHierarchy;
+            if (!wasActive && isActive) { Activate(root); }
+            if (wasActive && !isActive) { Deactivate(root); }
+        }
+
         internal static void Activate(GameObject root)
         {
             foreach (var go in root.SelfAndDescendants().Where(g => g.activeInHierarchy).ToList())
@@ -64,7 +72,7 @@ namespace UnityEngine
             }
         }
 
-        internal static void Deactivate(GameObject root)
+        static void Deactivate(GameObject root)
         {
             foreach (var go in root.SelfAndDescendants())
             {

@@ -96,9 +96,7 @@ namespace UnityEngine
             if (m_ActiveSelf == value) { return; }
             bool was = activeInHierarchy;
             m_ActiveSelf = value;
-            bool now = activeInHierarchy;
-            if (!was && now) { Engine.Activate(this); }
-            if (was && !now) { Engine.Deactivate(this); }
+            Engine.ActiveChanged(this, was);
         }
 
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }

@@ -96,22 +96,9 @@ namespace UnityEngine
             var copy = CloneObjects(source, null, map);
             foreach (var pair in map.ToList())
             {
-                if (pair.Key is Component from && !(from is Transform))
+                if (pair.Key is Component from)
                 {
                     foreach (var f in SerializedFields(from.GetType())) { f.SetValue(pair.Value, Copy(f.GetValue(from), map)); }
-                }
-                else if (pair.Key is Transform t)
-                {
-                    var to = (Transform)pair.Value;
-                    to.localPosition = t.localPosition;
-                    to.localRotation = t.localRotation;
-                    to.localScale = t.localScale;
-                    if (t is RectTransform rt && to is RectTransform rto)
-                    {
-                        rto.sizeDelta = rt.sizeDelta;
-                        rto.offsetMin = rt.offsetMin;
-                        rto.offsetMax = rt.offsetMax;
-                    }
                 }
             }
             copy.m_ActiveSelf = source.m_ActiveSelf;

@@ -37,9 +37,7 @@ namespace UnityEngine
                 Vector3 ps = parent == null ? Vector3.one : parent.lossyScale;
                 localScale = new Vector3(Div(scale.x, ps.x), Div(scale.y, ps.y), Div(scale.z, ps.z));
             }
-            bool isActive = gameObject.activeInHierarchy;
-            if (!wasActive && isActive) { Engine.Activate(gameObject); }
-            if (wasActive && !isActive) { Engine.Deactivate(gameObject); }
+            Engine.ActiveChanged(gameObject, wasActive);
         }
 
         static float Div(float a, float b) { return b == 0f ? a : a / b; }
