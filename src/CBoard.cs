@@ -131,7 +131,7 @@ public class CBoard : MonoBehaviour, ISavableObject, IPointerEnterHandler, IPoin
 
 	}
 
-	protected virtual void FixedUpdate()
+	protected virtual void Update()
 	{
 		// Releasing the mouse while the pointer is over the board counts as a drop even when the
 		// UI drop event did not arrive; OnDrop returns early when nothing is selected.
@@ -237,6 +237,11 @@ public class CBoard : MonoBehaviour, ISavableObject, IPointerEnterHandler, IPoin
 		List<CSingleDomino> available = GetAvailableDomino(m_Group.selectObject.value);
 		Vector2 pos = Vector2.zero;
 		CDominoOnHand onHand = m_Group.selectObject as CDominoOnHand;
+		// As on entering the board, only a tile of the player on turn that fits a free end is laid.
+		if (onHand == null || onHand.owner == null || !onHand.owner.IsPlaying() || !IsOnHandCanPlay(onHand))
+		{
+			return;
+		}
 		if (RectTransformUtility.ScreenPointToLocalPointInRectangle(m_BoardRoot, eventData.position, Camera.main, out pos))
 		{
 			CSingleDomino onBoard = GetNearestDomino(available, pos);
@@ -1093,7 +1098,7 @@ public class CBoard : MonoBehaviour, ISavableObject, IPointerEnterHandler, IPoin
 
 	public void LoadFromString (string value)
 	{
-		object info = JSON.Load(value).Make<object>();
+		CBoardData info = JSON.Load(value).Make<CBoardData>();
 		LoadFromObject (info);
 	}
 

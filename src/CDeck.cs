@@ -313,8 +313,8 @@ public class CDeck : MonoBehaviour, ISavableObject
                 child.transform.localPosition = Vector3.zero;
                 child.transform.localRotation = Quaternion.identity;
                 child.transform.localScale = Vector3.one;
-                // Set attaches this handler only if the button is interactable at this moment.
-                // Buttons still locked by DisableButtonsOnDeck(false) get none.
+                // Buttons still locked by DisableButtonsOnDeck(false) get the handler too, and take
+                // clicks once HandleInteractable unlocks them.
                 child.Set(m_ImageOnDeck, UnityEngine.Color.white, delegate (CDominoOnDeck button)
                 {
                     DisableButtonOnDeck(button);
@@ -457,7 +457,7 @@ public class CDeck : MonoBehaviour, ISavableObject
 
     public void LoadFromString(string value)
     {
-        object tempM = TinyJSON.JSON.Load(value).Make<object>();
+        List<CDominoData> tempM = TinyJSON.JSON.Load(value).Make<List<CDominoData>>();
         LoadFromObject(tempM);
     }
 

@@ -21,9 +21,8 @@ public class CDominoOnDeck : MonoBehaviour
         m_Image.sprite = backSprite;
         m_Image.color  = color;
         m_Button.onClick.RemoveAllListeners();
-        // A button that is not interactable here gets no handler, even if it is enabled again
-        // later.
-        if (callback != null && m_Button.interactable)
+        // A button still locked here gets its handler too, for when it is enabled again.
+        if (callback != null)
         {
             m_Button.onClick.AddListener(delegate
             {

@@ -179,8 +179,12 @@ public class CHost : MonoBehaviour, ISavableObject {
 
             case ELoadMode.LOAD_FROM_DATA:
                 string json = CGameSetting.LoadSaveGame(this.mode);
-                // With no stored save for this mode, the game falls back to a fresh deal.
-                if(string.IsNullOrEmpty(json)) OnLoadInitGame();
+                // With no stored save for this mode, the game falls back to a fresh deal, which the
+                // start then deals as a simple init.
+                if(string.IsNullOrEmpty(json)) {
+                    CGameSetting.GAME_LOAD_MODE = ELoadMode.SIMPLE_INIT;
+                    OnLoadInitGame();
+                }
                 else LoadFromString(json);
                 break;
         }

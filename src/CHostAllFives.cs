@@ -31,7 +31,7 @@ public class CHostAllFives : CHost
     public override void CheckStartFirstPlayer() {
         //If you are the first turn => you just in time
         //First shuffle, not go to next player, always in the same index
-        if (nextPlayer < 0) {
+        if (m_Board.playingDominoes.Count == 0 && nextPlayer < 0) {
             CheckLargestPointsPlayer();
         }
         else {

@@ -60,7 +60,11 @@ public class CHostData
             return false;
         }
 
-        return base.Equals(obj);
+        CHostData other = (CHostData)obj;
+        return gameMode == other.gameMode && turnIndex == other.turnIndex && amountPlayers == other.amountPlayers
+            && firstDrawCards == other.firstDrawCards && playerScore == other.playerScore && botScore == other.botScore
+            && maxScore == other.maxScore && nextPlayer == other.nextPlayer && isPlayedGame == other.isPlayedGame
+            && gameState == other.gameState;
     }
 
     /// <summary>

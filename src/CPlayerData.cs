@@ -27,7 +27,8 @@ public class CPlayerData
         {
             return false;
         }
-        return base.Equals(obj);
+        CPlayerData other = (CPlayerData)obj;
+        return playerName == other.playerName && team == other.team;
     }
 
     public override int GetHashCode()

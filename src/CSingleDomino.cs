@@ -337,7 +337,7 @@ public class CSingleDomino : CDomino
         }
         if (IsAnchorRotated())
         {
-            ConnectWithAnchor();
+            ConnectWithAnchor(completed);
             return;
         }
         var now = this;
@@ -380,6 +380,10 @@ public class CSingleDomino : CDomino
                                 if (m_RemoveCornerPath.Count > 0)
                                 {
                                     RepathCorner(m_RemoveCornerPath, completed);
+                                }
+                                else if (completed != null)
+                                {
+                                    completed();
                                 }
                             });
                         }

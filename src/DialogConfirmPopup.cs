@@ -55,7 +55,7 @@ public class DialogConfirmPopup : MyUGUIPopup
     }
     public override bool OnUGUIVisible()
     {
-        return base.OnUGUIInvisible();
+        return base.OnUGUIVisible();
     }
     public override void OnUGUIUpdate(float deltaTime)
     {

@@ -48,7 +48,7 @@ public class MatchResultPopup : MyUGUIPopup
     }
     public override bool OnUGUIVisible()
     {
-        return base.OnUGUIInvisible();
+        return base.OnUGUIVisible();
     }
     public override void OnUGUIUpdate(float deltaTime)
     {

@@ -58,7 +58,7 @@ public class MatchSettingsPopup : MyUGUIPopup
     }
     public override bool OnUGUIVisible()
     {
-        return base.OnUGUIInvisible();
+        return base.OnUGUIVisible();
     }
     public override void OnUGUIUpdate(float deltaTime)
     {

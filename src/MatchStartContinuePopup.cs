@@ -36,7 +36,7 @@ public class MatchStartContinuePopup : MyUGUIPopup
     }
     public override bool OnUGUIVisible()
     {
-        return base.OnUGUIInvisible();
+        return base.OnUGUIVisible();
     }
     public override void OnUGUIUpdate(float deltaTime)
     {

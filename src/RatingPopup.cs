@@ -46,7 +46,7 @@ public class RatingPopup : MyUGUIPopup
     }
     public override bool OnUGUIVisible()
     {
-        return base.OnUGUIInvisible();
+        return base.OnUGUIVisible();
     }
     public override void OnUGUIUpdate(float deltaTime)
     {

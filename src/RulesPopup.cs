@@ -44,7 +44,7 @@ public class RulesPopup : MyUGUIPopup
 
     public override bool OnUGUIVisible()
     {
-        return base.OnUGUIInvisible();
+        return base.OnUGUIVisible();
     }
 
     public override void OnUGUIUpdate(float deltaTime)

@@ -96,7 +96,7 @@ public class SettingsPopup : MyUGUIPopup
 
     public override bool OnUGUIVisible()
     {
-        return base.OnUGUIInvisible();
+        return base.OnUGUIVisible();
     }
 
     public override void OnUGUIUpdate(float deltaTime)
@@ -145,11 +145,12 @@ public class SettingsPopup : MyUGUIPopup
     #region OnClick evnets
 
     /// <summary>
-    /// The bool is never read. Each change event on this toggle stores style 0, plays the click and
-    /// fires OnUpdate.
+    /// Only the toggle turned on stores its style, plays the click and fires OnUpdate; the one its
+    /// group turns off does nothing.
     /// </summary>
     void OnClickSTY_1(bool value)
     {
+        if (!value) return;
         CGameSetting.DOMINO_STYLE_SELECTED = 0;
         MySoundManager.Instance.PlaySFX("Sounds/sfx_click");
         OnUpdate?.Invoke();
@@ -157,6 +158,7 @@ public class SettingsPopup : MyUGUIPopup
 
     void OnClickSTY_2(bool value)
     {
+        if (!value) return;
         CGameSetting.DOMINO_STYLE_SELECTED = 1;
         MySoundManager.Instance.PlaySFX("Sounds/sfx_click");
         OnUpdate?.Invoke();
@@ -164,16 +166,18 @@ public class SettingsPopup : MyUGUIPopup
 
     void OnClickSTY_3(bool value0)
     {
+        if (!value0) return;
         CGameSetting.DOMINO_STYLE_SELECTED = 2;
         MySoundManager.Instance.PlaySFX("Sounds/sfx_click");
         OnUpdate?.Invoke();
     }
 
     /// <summary>
-    /// Background handlers follow the same pattern, storing index 0, 1 or 2 whatever the bool says.
+    /// Background handlers follow the same pattern, storing index 0, 1 or 2 when turned on.
     /// </summary>
     void OnClickBG_1(bool value)
     {
+        if (!value) return;
         CGameSetting.BACKGROUND_STYLE_SELECTED = 0;
         MySoundManager.Instance.PlaySFX("Sounds/sfx_click");
         OnUpdate?.Invoke();
@@ -181,6 +185,7 @@ public class SettingsPopup : MyUGUIPopup
 
     void OnClickBG_2(bool value)
     {
+        if (!value) return;
         CGameSetting.BACKGROUND_STYLE_SELECTED = 1;
         MySoundManager.Instance.PlaySFX("Sounds/sfx_click");
         OnUpdate?.Invoke();
@@ -188,6 +193,7 @@ public class SettingsPopup : MyUGUIPopup
 
     void OnClickBG_3(bool value)
     {
+        if (!value) return;
         CGameSetting.BACKGROUND_STYLE_SELECTED = 2;
         MySoundManager.Instance.PlaySFX("Sounds/sfx_click");
         OnUpdate?.Invoke();

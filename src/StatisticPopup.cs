@@ -41,7 +41,7 @@ public class StatisticPopup : MyUGUIPopup
 
     public override bool OnUGUIVisible()
     {
-        return base.OnUGUIInvisible();
+        return base.OnUGUIVisible();
     }
 
     public override void OnUGUIUpdate(float deltaTime)

@@ -1,10 +1,11 @@
+using System.Globalization;
 using UnityEngine;
 
 public static class Utilities
 {
     public static string ToV3String(this Vector3 value)
     {
-        return string.Format("{0},{1},{2}", value.x, value.y, value.z);
+        return string.Format(CultureInfo.InvariantCulture, "{0},{1},{2}", value.x, value.y, value.z);
     }
 
     /// <summary>
@@ -12,7 +13,7 @@ public static class Utilities
     /// </summary>
     public static string ToV2String(this Vector2 value)
     {
-        return string.Format("{0},{1},{2}", value.x, value.y, 0);
+        return string.Format(CultureInfo.InvariantCulture, "{0},{1},{2}", value.x, value.y, 0);
     }
 
     public static Vector3 ToV3(this string value)
@@ -26,9 +27,9 @@ public static class Utilities
         string[] ary = value.Split(',');
         if (ary.Length < 3) { return vectorZero; }
 
-        vectorZero.x = float.Parse(ary[0].ToString());
-        vectorZero.y = float.Parse(ary[1].ToString());
-        vectorZero.z = float.Parse(ary[2].ToString());
+        vectorZero.x = float.Parse(ary[0].ToString(), CultureInfo.InvariantCulture);
+        vectorZero.y = float.Parse(ary[1].ToString(), CultureInfo.InvariantCulture);
+        vectorZero.z = float.Parse(ary[2].ToString(), CultureInfo.InvariantCulture);
 
         return vectorZero;
     }

@@ -51,7 +51,7 @@ public class WinGamePopup : MyUGUIPopup
 
     public override bool OnUGUIVisible()
     {
-        return base.OnUGUIInvisible();
+        return base.OnUGUIVisible();
     }
 
     public override void OnUGUIUpdate(float deltaTime)
