@@ -90,6 +90,13 @@ public class MatchTests
             game.Run("click DominoOnDeck");
             Assert.Equal(hand + 1, game.Me.onHand.Count);
             Assert.Equal(boneyard - 1, deck.Count);
+
+            // Opened again while that pick still locks it, the boneyard takes a click once unlocked.
+            int picks = 0;
+            deck.CloseDeck();
+            deck.OpenDeck(() => picks++);
+            game.Run("wait 0.3", "click DominoOnDeck");
+            Assert.Equal(1, picks);
         }
     }
 

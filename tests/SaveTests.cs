@@ -1,4 +1,6 @@
+using System.Globalization;
 using System.Linq;
+using MyClasses.UI;
 using Xunit;
 
 public class SaveTests
@@ -8,7 +10,7 @@ public class SaveTests
     {
         var table = game.Table;
         return string.Join(" | ",
-            string.Join(",", game.Board.playingDominoes.Select(d => d.name + "@" + d.value.anchorName)),
+            string.Join(",", game.Board.playingDominoes.Select(d => d.name + "@" + d.value.anchorName + d.transform.localPosition)),
             string.Join(";", table.players.Select(p => string.Join(",", p.onHand.Select(t => t.name)))),
             string.Join(",", UnityEngine.Object.FindObjectOfType<CDeck>().dominoes.Select(d => d.GetName())),
             table.playerScore + "-" + table.botScore, table.GetTurn());
@@ -44,6 +46,14 @@ public class SaveTests
             Assert.IsType<GameAllFivesScene>(game.Scene);
             Assert.Equal(before, State(game));
 
+            var deck = UnityEngine.Object.FindObjectOfType<CDeck>();
+            var boneyard = TinyJSON.JSON.Dump(deck.SaveToObject());
+            var board = TinyJSON.JSON.Dump(game.Board.SaveToObject());
+            game.Board.ClearBoard();
+            deck.LoadFromString(boneyard);
+            game.Board.LoadFromString(board);
+            Assert.Equal(before, State(game));
+
             game.PlayUntil(() => game.Board.playingDominoes.Count >= 7);
         }
     }
@@ -51,14 +61,21 @@ public class SaveTests
     [Fact]
     public void AMatchRunningWhenTheGameEndedResumesAtOnceOnTheNextStart()
     {
-        using (var game = PlayAWhile())
+        // A decimal comma in the device's language must not split the saved positions.
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
         {
-            var before = State(game);
-            game.Restart();
-            game.Run("wait 3");
-            Assert.IsType<GameAllFivesScene>(game.Scene);
-            Assert.Equal(before, State(game));
+            using (var game = PlayAWhile())
+            {
+                var before = State(game);
+                game.Restart();
+                game.Run("wait 3");
+                Assert.IsType<GameAllFivesScene>(game.Scene);
+                Assert.Equal(before, State(game));
+            }
         }
+        finally { CultureInfo.CurrentCulture = culture; }
     }
 
     [Fact]
@@ -77,6 +94,14 @@ public class SaveTests
             Assert.Empty(game.Board.playingDominoes);
             Assert.All(game.Table.players, p => Assert.Equal(7, p.onHand.Count));
             Assert.Equal(14, UnityEngine.Object.FindObjectOfType<CDeck>().Count);
+
+            // A load that finds no save for its mode deals afresh.
+            game.Run("back");
+            CGameSetting.DeleteSaveGame(EGameMode.DRAW);
+            CGameSetting.GAME_LOAD_MODE = ELoadMode.LOAD_FROM_DATA;
+            MyUGUIManager.Instance.ShowScene(ESceneID.GameDrawScene);
+            game.Run("wait 1");
+            Assert.All(game.Table.players, p => Assert.Equal(7, p.onHand.Count));
         }
     }
 
