@@ -196,11 +196,11 @@ public class CDeck : MonoBehaviour, ISavableObject
     {
         CDominoData temp;
         int index;
-        // Each position is swapped with a random position anywhere in the list. An empty list
-        // swaps nothing but still raises OnDeckShuffle.
+        // Each position is swapped with a random position at or after it, so every order is equally
+        // likely. An empty list swaps nothing but still raises OnDeckShuffle.
         for (int i = 0; i < m_Dominoes.Count; i++)
         {
-            index = UnityEngine.Random.Range(0, m_Dominoes.Count);
+            index = UnityEngine.Random.Range(i, m_Dominoes.Count);
             temp = m_Dominoes[i];
             m_Dominoes[i] = m_Dominoes[index];
             m_Dominoes[index] = temp;

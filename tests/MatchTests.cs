@@ -41,20 +41,20 @@ public class MatchTests
     [Fact]
     public void AClickedTileIsLaidOnTheClickedEndAndTheBotAnswers()
     {
-        // Seed 3: the bot opens with 6-6 and the person holds 0-6, 2-3 and 5-6.
+        // Seed 3: the bot opens with 6-6 and the person holds 2-4 and 5-6.
         using (var game = Start(3, "DominoesAllFivesButton"))
         {
             game.Run("wait 10");
             Assert.Equal(new[] { "Domino-6_6" }, game.Board.playingDominoes.Select(d => d.name));
             Assert.Contains("YOUR TURN", game.Run("show"));
 
-            game.Run("click Domino-2_3", "click Domino-6_6");
+            game.Run("click Domino-2_4", "click Domino-6_6");
             Assert.Single(game.Board.playingDominoes);
             Assert.Equal(7, game.Me.onHand.Count);
 
-            game.Run("click Domino-0_6", "click Domino-6_6");
+            game.Run("click Domino-5_6", "click Domino-6_6");
             var laid = game.Board.playingDominoes[1];
-            Assert.Equal("Domino-0_6", laid.name);
+            Assert.Equal("Domino-5_6", laid.name);
             Assert.Equal(game.Board.playingDominoes[0], laid.anchor);
             Assert.Equal(6, game.Me.onHand.Count);
 
@@ -103,7 +103,7 @@ public class MatchTests
     [Fact]
     public void InBlockWhoCannotPlayPasses()
     {
-        using (var game = Start(2, "DominoesBlockButton"))
+        using (var game = Start(3, "DominoesBlockButton"))
         {
             game.PlayUntil(() => game.Me.isPassThisTurn);
             int hand = game.Me.onHand.Count;
@@ -119,8 +119,8 @@ public class MatchTests
     [Fact]
     public void AllFivesScoresOpenEndsThatMakeAMultipleOfFive()
     {
-        // Seed 4: the person opens with 5-5, the spinner, whose ends total 10.
-        using (var game = Start(4, "DominoesAllFivesButton"))
+        // Seed 22: the person opens with 5-5, the spinner, whose ends total 10.
+        using (var game = Start(22, "DominoesAllFivesButton"))
         {
             game.Run("wait 5");
             var spinner = Assert.IsType<CDoubleDomino>(game.Board.playingDominoes.Single());
@@ -161,7 +161,7 @@ public class MatchTests
     [Fact]
     public void AtTheEndOfAHandTheHandsShowThenContinueDealsAgainWithTheScoresKept()
     {
-        using (var game = Start(5, "DominoesDrawButton"))
+        using (var game = Start(30, "DominoesDrawButton"))
         {
             game.PlayUntil(() => game.Popup is MatchResultPopup);
             var screen = game.Run("show");
@@ -184,7 +184,7 @@ public class MatchTests
     [Fact]
     public void AtTheEndOfAMatchTheResultSceneOffersAnotherMatchTheMenuAndSettings()
     {
-        using (var game = Start(7, "DominoesAllFivesButton", "click Player4Button"))
+        using (var game = Start(2, "DominoesAllFivesButton", "click Player4Button"))
         {
             game.PlayUntil(() => game.Scene is MatchResultScene, continueHands: true);
             Assert.IsType<WinGamePopup>(game.Popup);

@@ -15,7 +15,7 @@ public class MenuTests
     [Fact]
     public void TheMenuAsksForARatingAfterMoreRoundsUntilRatedAndPuttingItOffWaitsForTheNext()
     {
-        using (var game = new Game(5))
+        using (var game = new Game(30))
         {
             game.Run("wait 3");
             Assert.Null(game.Popup);
@@ -40,7 +40,7 @@ public class MenuTests
     [Fact]
     public void NoThanksEndsTheAskingAndRemindMeLaterPutsItOff()
     {
-        using (var game = new Game(5))
+        using (var game = new Game(30))
         {
             game.Run("wait 3");
             PlayARound(game);

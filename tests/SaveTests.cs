@@ -81,7 +81,7 @@ public class SaveTests
     [Fact]
     public void ASaveOfAnEndedHandStartsANewHandWithTheScoresKept()
     {
-        using (var game = new Game(5))
+        using (var game = new Game(30))
         {
             game.Run("wait 3", "click DominoesDrawButton", "click OKButton");
             game.PlayUntil(() => game.Popup is MatchResultPopup);

@@ -34,7 +34,7 @@ public class SettingsTests
             game.Run("click SettingButton", "click Container/StyleGroup/Style_2Button", "click Container/BackgroundGroup/Style_3Button", "click BackButton");
             var screen = game.Run("show");
             Assert.Contains("PlayPanel [Images/Backgrounds/background_3]", screen);
-            Assert.Contains("Domino-0_6\n          DragImage [Images/domino-style-2/domino_0x6]", screen.Replace("\r", ""));
+            Assert.Contains("Domino-5_6\n          DragImage [Images/domino-style-2/domino_5x6]", screen.Replace("\r", ""));
             Assert.Contains("Domino-6_6\n        DragImage [Images/domino-style-2/domino_6x6]", screen.Replace("\r", ""));
             Assert.Contains("DragImage [Images/domino-style-2/domino_back]", screen);
             Assert.DoesNotContain("domino-612x612", screen);
@@ -82,7 +82,7 @@ public class SettingsTests
     [Fact]
     public void StatisticsCountTheRoundsWinsAndHighestScoreAsTheHostsPlayThem()
     {
-        using (var game = new Game(7))
+        using (var game = new Game(2))
         {
             game.Run("wait 3", "click DominoesAllFivesButton", "click Player4Button", "click OKButton");
             int hands = 0;
