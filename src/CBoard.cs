@@ -12,7 +12,7 @@ public class CBoard : MonoBehaviour, ISavableObject, IPointerEnterHandler, IPoin
 {
 	#region VAR
 
-	[HeaderAttribute("Deck")]
+	[Header("Deck")]
 	[SerializeField] protected CDeck m_Deck;
 
 	[SerializeField] protected RectTransform m_BoardRoot;
@@ -27,7 +27,7 @@ public class CBoard : MonoBehaviour, ISavableObject, IPointerEnterHandler, IPoin
 	[SerializeField] protected Transform m_BotOnHandPanel;
 	[SerializeField] protected Transform m_PlayerOnHandPanel;
 
-	[HeaderAttribute("Dominoes")]
+	[Header("Dominoes")]
 	[SerializeField] protected bool m_Use4Direction;
 	[SerializeField] protected CSingleDomino m_SingleDominoPrefab;
 	[SerializeField] protected CSingleDomino m_VerticalDominoPrefab;
@@ -35,7 +35,7 @@ public class CBoard : MonoBehaviour, ISavableObject, IPointerEnterHandler, IPoin
 	[SerializeField] protected bool m_NeedDisplayPoints;
 	protected Text m_PointsDisplayPrefab;
 
-	[HeaderAttribute("Board")]
+	[Header("Board")]
 	[SerializeField]  protected bool m_NeedFitBoard = true;
 	[SerializeField]  protected Vector2 m_BoardSize = new Vector2(800, 800);
 	[SerializeField] protected List<CSingleDomino> m_PlayingDominoes = new List<CSingleDomino>();
@@ -48,7 +48,7 @@ public class CBoard : MonoBehaviour, ISavableObject, IPointerEnterHandler, IPoin
 	protected Vector3[] m_Centers = new Vector3[28];
 	protected float m_DominoOffset = 220;
 
-	[HeaderAttribute("Events")]
+	[Header("Events")]
 	public UnityEventDominoOnBoard OnDominoOnBoard;
 	protected RectTransform m_Rect;
 	protected CBoardData m_Data;
@@ -280,7 +280,7 @@ public class CBoard : MonoBehaviour, ISavableObject, IPointerEnterHandler, IPoin
 	{
 		// The dragged tile takes precedence; otherwise the clicked selection drives the highlights
 		// each frame.
-		if (m_DominoSelected != null || ((m_Group != null && (bool)m_Group.selectObject)))
+		if (m_DominoSelected != null || (m_Group != null && m_Group.selectObject != null))
 		{
 			CDominoOnHand on = m_DominoSelected != null ? m_DominoSelected : m_Group.selectObject as CDominoOnHand;
 			m_DominoSpotSelected = on.dragObject.position;
@@ -305,8 +305,8 @@ public class CBoard : MonoBehaviour, ISavableObject, IPointerEnterHandler, IPoin
 						}
 						else
 						{
-							bool isNeart = m_OnEnterAvailableDominoes[i] == nearDomino;
-							if (isNeart)
+							bool isNear = m_OnEnterAvailableDominoes[i] == nearDomino;
+							if (isNear)
 							{
 								m_OnEnterAvailableDominoes[i].SetHighlight(true);
 							}
@@ -388,12 +388,10 @@ public class CBoard : MonoBehaviour, ISavableObject, IPointerEnterHandler, IPoin
 		m_IsSetScale = false;
 		m_BoardRoot.localScale = Vector3.one;
 
-		// The paired i-- and i++ keep i at 0, so each pass destroys the current first child;
-		// DestroyImmediate detaches it at once, childCount drops, and the loop ends when the root
-		// is empty.
-		for (int i = 0; i < m_BoardRoot.childCount; i--, i++)
+		// DestroyImmediate detaches the first child at once, so the loop ends when the root is empty.
+		while (m_BoardRoot.childCount > 0)
 		{
-			DestroyImmediate(m_BoardRoot.GetChild(i).gameObject);
+			DestroyImmediate(m_BoardRoot.GetChild(0).gameObject);
 		}
 		m_PlayingDominoes.Clear();
 		m_PlayingDominoes.TrimExcess();
@@ -403,16 +401,13 @@ public class CBoard : MonoBehaviour, ISavableObject, IPointerEnterHandler, IPoin
 		EnablePointsDisplay(false);
 
 		m_LastDominoesPanel.gameObject.SetActive(false);
-		// Same always-index-0 pattern as the board root: each pass removes the first remaining
-		// child until the panel is empty.
-		for (int i = 0; i < m_PlayerOnHandPanel.childCount; i--, i++)
+		while (m_PlayerOnHandPanel.childCount > 0)
 		{
-			DestroyImmediate(m_PlayerOnHandPanel.GetChild(i).gameObject);
+			DestroyImmediate(m_PlayerOnHandPanel.GetChild(0).gameObject);
 		}
-		// Same always-index-0 pattern, emptying the bot hand panel.
-		for (int i = 0; i < m_BotOnHandPanel.childCount; i--, i++)
+		while (m_BotOnHandPanel.childCount > 0)
 		{
-			DestroyImmediate(m_BotOnHandPanel.GetChild(i).gameObject);
+			DestroyImmediate(m_BotOnHandPanel.GetChild(0).gameObject);
 		}
 
 		m_DominoSelected = null;
@@ -909,7 +904,7 @@ public class CBoard : MonoBehaviour, ISavableObject, IPointerEnterHandler, IPoin
 		m_FinalScoreText.text = finalScore;
 		for (int i = 0; i < playerOnHands.Count; i++)
 		{
-			playerOnHands[i].Refesh();
+			playerOnHands[i].Refresh();
 			playerOnHands[i].transform.SetParent(m_PlayerOnHandPanel);
 			playerOnHands[i].transform.localPosition  = Vector3.zero;
 			playerOnHands[i].transform.localRotation  = Quaternion.identity;
@@ -917,7 +912,7 @@ public class CBoard : MonoBehaviour, ISavableObject, IPointerEnterHandler, IPoin
 		}
 		for (int i = 0; i < botOnHands.Count; i++)
 		{
-			botOnHands[i].Refesh();
+			botOnHands[i].Refresh();
 			botOnHands[i].transform.SetParent(m_BotOnHandPanel);
 			botOnHands[i].transform.localPosition  = Vector3.zero;
 			botOnHands[i].transform.localRotation  = Quaternion.identity;

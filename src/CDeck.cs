@@ -114,7 +114,7 @@ public class CDeck : MonoBehaviour, ISavableObject
         // e.g. domino_2x5 for 2 and 5. A tile with no matching sprite keeps its previous sprite
         // and name.
         string path = CGameSetting.GetDominoesStylePaths(CGameSetting.DOMINO_STYLE_SELECTED);
-        Sprite[] sprites = Resources.LoadAll<Sprite>(string.Format(path));
+        Sprite[] sprites = Resources.LoadAll<Sprite>(path);
         CDominoData data;
         string spriteName;
 
@@ -161,14 +161,10 @@ public class CDeck : MonoBehaviour, ISavableObject
         CancelInvoke();
         StopAllCoroutines();
 
-        int i = 0;
-        // i stays at 0. DestroyImmediate removes the child at once, so childCount drops and the
-        // loop ends when HoldOnDeck is empty.
-        while (i < m_HoldOnDeck.childCount)
+        // DestroyImmediate removes the child at once, so the loop ends when HoldOnDeck is empty.
+        while (m_HoldOnDeck.childCount > 0)
         {
-            DestroyImmediate(m_HoldOnDeck.GetChild(i).gameObject);
-            i--;
-            i++;
+            DestroyImmediate(m_HoldOnDeck.GetChild(0).gameObject);
         }
 
         m_Dominoes.Clear();
@@ -457,8 +453,7 @@ public class CDeck : MonoBehaviour, ISavableObject
 
     public void LoadFromString(string value)
     {
-        List<CDominoData> tempM = TinyJSON.JSON.Load(value).Make<List<CDominoData>>();
-        LoadFromObject(tempM);
+        LoadFromObject(TinyJSON.JSON.Load(value).Make<List<CDominoData>>());
     }
 
     public object SaveToObject()

@@ -64,7 +64,7 @@ public class CDomino : MonoBehaviour
         m_Value = new CDominoData(data);
     }
 
-    public virtual void Refesh()
+    public virtual void Refresh()
     {
         if (m_Value == null) { return; }
 

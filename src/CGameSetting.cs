@@ -119,12 +119,12 @@ public static class CGameSetting
     /// <summary>
     /// The mode whose match was left running; NONE after a clean exit.
     /// </summary>
-    public static void SaveInterrupGame(EGameMode mode)
+    public static void SaveInterruptGame(EGameMode mode)
     {
         PlayerPrefs.SetInt("INTERRUP_GAME", (int)mode);
     }
 
-    public static EGameMode GetInterrupGame()
+    public static EGameMode GetInterruptGame()
     {
         return (EGameMode)PlayerPrefs.GetInt("INTERRUP_GAME", (int)EGameMode.NONE);
     }

@@ -162,8 +162,8 @@ public class CHost : MonoBehaviour, ISavableObject {
         m_YourTurnText = MyClasses.MyUtilities.FindObjectInAllLayers(gameObject, "YourTurnText");
         m_PlayBGImage = MyClasses.MyUtilities.FindObjectInAllLayers(gameObject, "PlayPanel").GetComponent<Image>();
 
-        string backgroundPathL = CGameSetting.GetBackgroundStylePaths(CGameSetting.BACKGROUND_STYLE_SELECTED);
-        Sprite sprite = MyClasses.MyResourceManager.LoadSprite(backgroundPathL, true);
+        string backgroundPath = CGameSetting.GetBackgroundStylePaths(CGameSetting.BACKGROUND_STYLE_SELECTED);
+        Sprite sprite = MyClasses.MyResourceManager.LoadSprite(backgroundPath, true);
         if(sprite != null) m_PlayBGImage.sprite = sprite;
 
         // Loading runs before the state becomes INIT, so the final state is INIT even though
@@ -308,7 +308,7 @@ public class CHost : MonoBehaviour, ISavableObject {
     }
     public virtual void OnSaveGame() {
         CGameSetting.SaveGame(this.mode, SaveToString());
-        CGameSetting.SaveInterrupGame(this.mode);
+        CGameSetting.SaveInterruptGame(this.mode);
         CGameSetting.SaveProcessingGame(this.mode);
     }
     #endregion
@@ -334,7 +334,7 @@ public class CHost : MonoBehaviour, ISavableObject {
             player.ClearPlayer();
         }
 
-        CGameSetting.SaveInterrupGame(EGameMode.NONE);
+        CGameSetting.SaveInterruptGame(EGameMode.NONE);
 
         m_OnGamePlaying = false;
     }
@@ -365,7 +365,7 @@ public class CHost : MonoBehaviour, ISavableObject {
         CGameSetting.DeleteProcessingGame(this.mode);
 
         CGameSetting.SaveStatisticWin(this.mode);
-        CGameSetting.SaveInterrupGame(EGameMode.NONE);
+        CGameSetting.SaveInterruptGame(EGameMode.NONE);
 
         playerScore = 0;
         botScore = 0;
@@ -388,7 +388,7 @@ public class CHost : MonoBehaviour, ISavableObject {
         CGameSetting.DeleteProcessingGame(this.mode);
 
         CGameSetting.SaveStatisticLose(this.mode);
-        CGameSetting.SaveInterrupGame(EGameMode.NONE);
+        CGameSetting.SaveInterruptGame(EGameMode.NONE);
 
         playerScore = 0;
         botScore = 0;
@@ -419,10 +419,10 @@ public class CHost : MonoBehaviour, ISavableObject {
             // DRAW mode rounds each team's pips to the nearest multiple of 5 before taking the
             // difference. For example, 23 becomes 25, 22 becomes 20, and 23 against 22 scores 5.
             // Integer pips divided by 5 never end in .5, so no tie-rounding case arises.
-            float player_score_float = Mathf.RoundToInt((float)player_points / 5f) * 5;
-            float bot_score_float = Mathf.RoundToInt((float)bot_points / 5f) * 5;
+            int player_score = Mathf.RoundToInt(player_points / 5f) * 5;
+            int bot_score = Mathf.RoundToInt(bot_points / 5f) * 5;
 
-            int final_score = Mathf.Abs((int)player_score_float - (int)bot_score_float);
+            int final_score = Mathf.Abs(player_score - bot_score);
 
             text = string.Format("FINAL SCORE: {0}",
                 final_score);
@@ -469,8 +469,8 @@ public class CHost : MonoBehaviour, ISavableObject {
         if(this.mode == EGameMode.DRAW) {
             // Uses the same rounding to multiples of 5 as ShowBoard, so the popup and the board
             // show consistent DRAW-mode figures.
-            player_points = Mathf.RoundToInt((float)player_points / 5f) * 5;
-            bot_points = Mathf.RoundToInt((float)bot_points / 5f) * 5;
+            player_points = Mathf.RoundToInt(player_points / 5f) * 5;
+            bot_points = Mathf.RoundToInt(bot_points / 5f) * 5;
         }
         panel.SetResult("END OF HAND", player_name, bot_name, player_points, bot_points, playerScore, botScore, this);
 
@@ -508,7 +508,7 @@ public class CHost : MonoBehaviour, ISavableObject {
                 UpdateNextPlayer();
             } else {
                 m_CurrentPlayer.OnPassTurn();
-                m_YourTurnText.gameObject.SetActive(false);
+                m_YourTurnText.SetActive(false);
             }
         });
 
@@ -712,8 +712,8 @@ public class CHost : MonoBehaviour, ISavableObject {
             player.ReloadStyle();
         }
 
-        string backgroundPathL = CGameSetting.GetBackgroundStylePaths(CGameSetting.BACKGROUND_STYLE_SELECTED);
-        Sprite sprite = MyClasses.MyResourceManager.LoadSprite(backgroundPathL, true);
+        string backgroundPath = CGameSetting.GetBackgroundStylePaths(CGameSetting.BACKGROUND_STYLE_SELECTED);
+        Sprite sprite = MyClasses.MyResourceManager.LoadSprite(backgroundPath, true);
         if(sprite != null) m_PlayBGImage.sprite = sprite;
     }
     #endregion
@@ -725,8 +725,7 @@ public class CHost : MonoBehaviour, ISavableObject {
         for(int i = 0; i < values.Length; i++) {
             // Each argument is expected to be a List<CDominoOnHand>. The merged list keeps the
             // order of the arguments.
-            List<CDominoOnHand> temp = values[i] as List<CDominoOnHand>;
-            onHand.AddRange(temp);
+            onHand.AddRange(values[i] as List<CDominoOnHand>);
         }
 
         return onHand;
@@ -758,7 +757,7 @@ public class CHost : MonoBehaviour, ISavableObject {
                 CGameSetting.GAME_LOAD_MODE = ELoadMode.SIMPLE_INIT;
                 OnLoadInitGame();
 
-                CGameSetting.SaveInterrupGame(this.mode);
+                CGameSetting.SaveInterruptGame(this.mode);
                 // Returns early so the ended hand's deck, board and hands from the save are not
                 // restored over the new deal.
                 return;
@@ -858,9 +857,7 @@ public class CHost : MonoBehaviour, ISavableObject {
         OnLoadGameDisplay();
     }
     public void LoadFromString(string value) {
-        CSaveHostData json = TinyJSON.JSON.Load(value).Make<CSaveHostData>();
-
-        LoadFromObject(json);
+        LoadFromObject(TinyJSON.JSON.Load(value).Make<CSaveHostData>());
     }
 
     //[SAVE]//
@@ -887,9 +884,7 @@ public class CHost : MonoBehaviour, ISavableObject {
         return m_SaveObject;
     }
     public string SaveToString() {
-        string json = TinyJSON.JSON.Dump(SaveToObject());
-
-        return json;
+        return TinyJSON.JSON.Dump(SaveToObject());
     }
     #endregion
 }

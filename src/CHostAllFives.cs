@@ -85,7 +85,7 @@ public class CHostAllFives : CHost
             m_TAnimated.SetLocalTransformWith(m_AdditiveScoreText.transform,
                                               .25f,
                                               m_TitleTransform.InverseTransformPoint(m_Board.transform.position),
-                                              trTarget.transform.localPosition,
+                                              trTarget.localPosition,
                                               .5f,
                                               () => {
                 m_AdditiveScoreText.gameObject.SetActive(false);
@@ -124,8 +124,8 @@ public class CHostAllFives : CHost
 
         // Remaining pips are rounded to the nearest multiple of five, e.g. 12 becomes 10 and 13
         // becomes 15, so only whole fives can be scored.
-        int iPlayerFives = Mathf.RoundToInt((float)iPlayerPoints / 5f) * 5;
-        int iBotFives = Mathf.RoundToInt((float)iBotPoints / 5f) * 5;
+        int iPlayerFives = Mathf.RoundToInt(iPlayerPoints / 5f) * 5;
+        int iBotFives = Mathf.RoundToInt(iBotPoints / 5f) * 5;
 
         // Only the side holding fewer pips scores, taking the rounded difference; equal totals
         // score nothing for either side.
@@ -164,7 +164,7 @@ public class CHostAllFives : CHost
         }
 
         //For saving
-        CGameSetting.SaveInterrupGame(EGameMode.NONE);
+        CGameSetting.SaveInterruptGame(EGameMode.NONE);
     }
     #endregion
 

@@ -60,7 +60,7 @@ public class CHostBlock : CHost
         m_CurrentPlayer = GetPlayerCurrentTurn();
         m_CurrentPlayer.OnStartTurn();
 
-        m_YourTurnText.gameObject.SetActive(m_CurrentPlayer.data.playerName == "Steve");
+        m_YourTurnText.SetActive(m_CurrentPlayer.data.playerName == "Steve");
 
         //Calling to play card OR passing
         bool bPlayCard = m_CurrentPlayer.CheckCanPlay();
@@ -75,7 +75,7 @@ public class CHostBlock : CHost
         else {
             m_CurrentPlayer.OnPassTurn();
 
-            m_YourTurnText.gameObject.SetActive(false);
+            m_YourTurnText.SetActive(false);
         }
 
         OnLoadPlayerDisplay();
@@ -136,7 +136,7 @@ public class CHostBlock : CHost
         }
 
         //For saving
-        CGameSetting.SaveInterrupGame(EGameMode.NONE);
+        CGameSetting.SaveInterruptGame(EGameMode.NONE);
     }
     #endregion
 
@@ -159,15 +159,15 @@ public class CHostBlock : CHost
 
     #region GAME CONDITION
     public override bool CheckIsEndGame() {
-        CPlayer iPlayer = null;
+        CPlayer player = null;
         bool bIsBlockEnd = true;
 
         for (int i = 0; i < m_Players.Length; i++) {
-            iPlayer = m_Players[i];
+            player = m_Players[i];
 
             // An empty hand ends the game at once as a domino and is checked before the block
             // test.
-            if (iPlayer.onHand.Count == 0) {
+            if (player.onHand.Count == 0) {
                 Debug.Log("On end game: One of players onhand == 0");
 
                 OnNonBlockEnd();
@@ -176,7 +176,7 @@ public class CHostBlock : CHost
 
             // The game is blocked only when no player can play; one player able to move keeps it
             // going.
-            bIsBlockEnd &= !iPlayer.CheckCanPlay();
+            bIsBlockEnd &= !player.CheckCanPlay();
         }
 
         if (bIsBlockEnd) { 

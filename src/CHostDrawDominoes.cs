@@ -81,7 +81,7 @@ public class CHostDrawDominoes : CHost
         }
 
         //For saving
-        CGameSetting.SaveInterrupGame(EGameMode.NONE);
+        CGameSetting.SaveInterruptGame(EGameMode.NONE);
     }
     #endregion
 

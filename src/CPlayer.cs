@@ -382,7 +382,7 @@ public class CPlayer : MonoBehaviour, ISavableObject
 		_domino.Set (-1, data);
 
 		_domino.gameObject.SetActive (true);
-		_domino.transform.SetParent (m_Deck.holdOnDeck.transform);
+		_domino.transform.SetParent (m_Deck.holdOnDeck);
 		_domino.transform.localPosition = Vector3.zero;
 		_domino.transform.localRotation = Quaternion.identity;
 
@@ -396,7 +396,7 @@ public class CPlayer : MonoBehaviour, ISavableObject
 
 		// The tile flies from the deck holder to this player; only when it arrives is it parented
 		// under the hand root and the scroll view moved to its right end, where the new tile sits.
-		_domino.SetLocalTransformWith (m_DelaySpawnDomino, Vector3.zero, m_Deck.holdOnDeck.transform.InverseTransformPoint(transform.position), Vector3.zero, Vector3.zero, delegate {
+		_domino.SetLocalTransformWith (m_DelaySpawnDomino, Vector3.zero, m_Deck.holdOnDeck.InverseTransformPoint(transform.position), Vector3.zero, Vector3.zero, delegate {
 			_domino.transform.SetParent (m_OnHandRoot);
             _domino.transform.localRotation = Quaternion.identity;
 

@@ -179,7 +179,7 @@ public class CPlayerBot : CPlayer
         Invoke("HandleAutoPlay", m_Delay);
         // This call waits for the delay set earlier. Later turns wait 1.7 s plus
         // m_DelaySpawnDomino.
-        m_Delay = 0.70000005f + m_DelaySpawnDomino + 1f;
+        m_Delay = 0.3f + 0.1f + 0.3f + m_DelaySpawnDomino + 1f;
     }
 
     public void HandleAutoPlay()

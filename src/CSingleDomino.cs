@@ -152,14 +152,10 @@ public class CSingleDomino : CDomino
         m_HighlightAnimator = GetComponent<Animator>();
         m_Connects = new CSingleDomino[2];
         m_Points = new Transform[4];
-        var connectPoint = transform.Find("UpPoint");
-        upPoint = connectPoint.transform;
-        connectPoint = transform.Find("DownPoint");
-        downPoint = connectPoint.transform;
-        connectPoint = transform.Find("LeftPoint");
-        leftPoint = connectPoint.transform;
-        connectPoint = transform.Find("RightPoint");
-        rightPoint = connectPoint.transform;
+        upPoint = transform.Find("UpPoint");
+        downPoint = transform.Find("DownPoint");
+        leftPoint = transform.Find("LeftPoint");
+        rightPoint = transform.Find("RightPoint");
     }
     /// <summary>
     /// The anchor field is cleared before the connect setters run, so those setters can set a fresh

@@ -15,7 +15,7 @@ public class LoadingScene : MyUGUIScene
     /// <summary>
     /// A single cached WaitForSeconds is reused by every run of HandleEnterMainScene.
     /// </summary>
-    WaitForSeconds m_LongTimeWating = new WaitForSeconds(2);
+    WaitForSeconds m_LongTimeWaiting = new WaitForSeconds(2);
 
     public LoadingScene(MyClasses.UI.ESceneID id, string prefabName, bool isInitWhenLoadScene, bool isHideHUD = false, float fadeInDuration = 0.5f, float fadeOutDuration = 0.5f) : base(id, prefabName, isInitWhenLoadScene, isHideHUD, fadeInDuration, fadeOutDuration)
     {
@@ -33,7 +33,7 @@ public class LoadingScene : MyUGUIScene
         base.OnUGUIEnter();
         // The background is applied before the delayed scene change, so the loading screen already
         // shows the chosen style.
-        LoadSettingStype();
+        LoadSettingStyle();
         EnterMainScene();
         MySoundManager.Instance.IsEnableSFX = CGameSetting.SETTING_SOUND_ON_OFF;
     }
@@ -64,7 +64,7 @@ public class LoadingScene : MyUGUIScene
     /// </summary>
     public virtual IEnumerator HandleEnterMainScene()
     {
-        yield return m_LongTimeWating;
+        yield return m_LongTimeWaiting;
         MyUGUIManager.Instance.ShowScene(ESceneID.MainMenuScene);
     }
     public virtual void EnterMainScene()
@@ -76,10 +76,10 @@ public class LoadingScene : MyUGUIScene
     /// Leaves the current sprite in place if the path does not resolve or the scene has no Image
     /// component.
     /// </summary>
-    public void LoadSettingStype()
+    public void LoadSettingStyle()
     {
-        var backgroundPaths = CGameSetting.GetBackgroundStylePaths(CGameSetting.BACKGROUND_STYLE_SELECTED);
-        var background = MyResourceManager.LoadSprite(backgroundPaths);
+        var backgroundPath = CGameSetting.GetBackgroundStylePaths(CGameSetting.BACKGROUND_STYLE_SELECTED);
+        var background = MyResourceManager.LoadSprite(backgroundPath);
         if (background != null && m_Background != null)
         {
             m_Background.sprite = background;

@@ -40,7 +40,7 @@ public class MainMenuScene : MyUGUIScene
     {
         base.OnUGUIEnter();
         // Re-applied on every enter so a style changed elsewhere shows up when returning here.
-        LoadSettingStype();
+        LoadSettingStyle();
         m_AllFivesButton.OnEventPointerClick.AddListener(OnClickAllFives);
         m_DrawButton.OnEventPointerClick.AddListener(OnClickDraw);
         m_BlockButton.OnEventPointerClick.AddListener(OnClickBlock);
@@ -48,17 +48,17 @@ public class MainMenuScene : MyUGUIScene
         m_SettingButton.OnEventPointerClick.AddListener(OnClickSetting);
 
         // An interrupted game goes straight back into its game scene, skipping the menu intro.
-        var interrupGame = CGameSetting.GetInterrupGame();
-        if (interrupGame != EGameMode.NONE)
+        var interruptGame = CGameSetting.GetInterruptGame();
+        if (interruptGame != EGameMode.NONE)
         {
             // Resume only works if save data exists for that mode; otherwise the interrupted
             // marker is cleared so the check is not repeated on the next entry.
-            if (CGameSetting.HasSaveGame(interrupGame))
+            if (CGameSetting.HasSaveGame(interruptGame))
             {
-                CGameSetting.GAME_HOST_DATA.gameMode = interrupGame;
+                CGameSetting.GAME_HOST_DATA.gameMode = interruptGame;
                 CGameSetting.GAME_LOAD_MODE = ELoadMode.LOAD_FROM_DATA;
                 // An unknown mode falls back to the All Fives scene.
-                switch (interrupGame)
+                switch (interruptGame)
                 {
                     default:
                     case EGameMode.ALL_FIVES:
@@ -74,7 +74,7 @@ public class MainMenuScene : MyUGUIScene
             }
             else
             {
-                CGameSetting.SaveInterrupGame(EGameMode.NONE);
+                CGameSetting.SaveInterruptGame(EGameMode.NONE);
                 if (m_Animator!=null)
                 {
                     m_Animator.SetTrigger("IsLoaded");
@@ -121,7 +121,7 @@ public class MainMenuScene : MyUGUIScene
         var confirm = MyUGUIManager.Instance.ShowPopup(EPopupID.DialogConfirmPopup) as DialogConfirmPopup;
         // The interrupted marker is cleared after Application.Quit is called, relying on Quit not
         // ending the process synchronously.
-        confirm.Show("GAME END ?", "Do you really want to quit the game ?", "NO", () => { confirm.OnUGUIBackKey(); }, "YES", () => { Application.Quit(); CGameSetting.SaveInterrupGame(EGameMode.NONE); }, () => { confirm.OnUGUIBackKey(); });
+        confirm.Show("GAME END ?", "Do you really want to quit the game ?", "NO", () => { confirm.OnUGUIBackKey(); }, "YES", () => { Application.Quit(); CGameSetting.SaveInterruptGame(EGameMode.NONE); }, () => { confirm.OnUGUIBackKey(); });
     }
 
     /// <summary>
@@ -178,8 +178,8 @@ public class MainMenuScene : MyUGUIScene
     private void OnClickSetting(PointerEventData arg0)
     {
         var settings = MyUGUIManager.Instance.ShowPopup(EPopupID.SettingsPopup) as SettingsPopup;
-        settings.OnUpdate -= LoadSettingStype;
-        settings.OnUpdate += LoadSettingStype;
+        settings.OnUpdate -= LoadSettingStyle;
+        settings.OnUpdate += LoadSettingStyle;
     }
 
     /// <summary>
@@ -194,10 +194,10 @@ public class MainMenuScene : MyUGUIScene
         }
     }
 
-    public void LoadSettingStype()
+    public void LoadSettingStyle()
     {
-        var backgroundPaths = CGameSetting.GetBackgroundStylePaths(CGameSetting.BACKGROUND_STYLE_SELECTED);
-        var background = MyResourceManager.LoadSprite(backgroundPaths);
+        var backgroundPath = CGameSetting.GetBackgroundStylePaths(CGameSetting.BACKGROUND_STYLE_SELECTED);
+        var background = MyResourceManager.LoadSprite(backgroundPath);
         if (background != null && m_Background != null)
         {
             m_Background.sprite = background;

@@ -27,7 +27,7 @@ public class MatchResultScene : MyUGUIScene
 
         // The background is applied before the popup opens, so the popup appears over the chosen
         // style.
-        LoadSettingStype();
+        LoadSettingStyle();
         // Expects MATCH_RESULT as a bool and the other three entries as ints in GAME_REMAIN_DATA.
         // The casts throw if a value has another type.
         SetResult((bool)CGameSetting.GAME_REMAIN_DATA["MATCH_RESULT"], (int)CGameSetting.GAME_REMAIN_DATA["AMOUNT_PLAYERS"], (int)CGameSetting.GAME_REMAIN_DATA["PLAYER_SCORE"],
@@ -82,7 +82,7 @@ public class MatchResultScene : MyUGUIScene
     /// If the sprite does not load, or the scene object has no Image, the current background is
     /// kept.
     /// </summary>
-    public void LoadSettingStype()
+    public void LoadSettingStyle()
     {
         string path = CGameSetting.GetBackgroundStylePaths(CGameSetting.BACKGROUND_STYLE_SELECTED);
         Sprite backgroundSprite = MyResourceManager.LoadSprite(path, true);

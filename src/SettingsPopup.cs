@@ -142,7 +142,7 @@ public class SettingsPopup : MyUGUIPopup
         MyUGUIManager.Instance.Back();
     }
 
-    #region OnClick evnets
+    #region OnClick events
 
     /// <summary>
     /// Only the toggle turned on stores its style, plays the click and fires OnUpdate; the one its
@@ -164,9 +164,9 @@ public class SettingsPopup : MyUGUIPopup
         OnUpdate?.Invoke();
     }
 
-    void OnClickSTY_3(bool value0)
+    void OnClickSTY_3(bool value)
     {
-        if (!value0) return;
+        if (!value) return;
         CGameSetting.DOMINO_STYLE_SELECTED = 2;
         MySoundManager.Instance.PlaySFX("Sounds/sfx_click");
         OnUpdate?.Invoke();

@@ -77,12 +77,12 @@ public class StatisticPopup : MyUGUIPopup
     public string GetStatistic(EGameMode gameMode)
     {
         int played = CGameSetting.GetStatisticPlayed(gameMode);
-        int wom = CGameSetting.GetStatisticWin(gameMode);
+        int won = CGameSetting.GetStatisticWin(gameMode);
         int lost = CGameSetting.GetStatisticLose(gameMode);
         int highestScore = CGameSetting.GetStatisticHighestScore(gameMode);
 
         // Wins and losses below 1 show as "0". Otherwise they are padded to two digits: 3 gives
         // "03", 12 gives "12", 150 gives "150". Played and highest score are shown unpadded.
-        return string.Format("ROUNDS PLAYED: {0}\nGAME WON: {1}\nGAME LOSE: {2}\nHIGHEST SCORE: {3}", played, wom < 1 ? "0" : wom.ToString("d2"), lost < 1 ? "0" : lost.ToString("d2"), highestScore);
+        return string.Format("ROUNDS PLAYED: {0}\nGAME WON: {1}\nGAME LOSE: {2}\nHIGHEST SCORE: {3}", played, won < 1 ? "0" : won.ToString("d2"), lost < 1 ? "0" : lost.ToString("d2"), highestScore);
     }
 }

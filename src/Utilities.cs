@@ -18,19 +18,19 @@ public static class Utilities
 
     public static Vector3 ToV3(this string value)
     {
-        var vectorZero = Vector3.zero;
+        var vector = Vector3.zero;
 
         // Null, empty, or fewer than three comma-separated parts give Vector3.zero. Parts past the
         // third are ignored.
-        if (string.IsNullOrEmpty(value)) { return vectorZero; }
+        if (string.IsNullOrEmpty(value)) { return vector; }
 
         string[] ary = value.Split(',');
-        if (ary.Length < 3) { return vectorZero; }
+        if (ary.Length < 3) { return vector; }
 
-        vectorZero.x = float.Parse(ary[0].ToString(), CultureInfo.InvariantCulture);
-        vectorZero.y = float.Parse(ary[1].ToString(), CultureInfo.InvariantCulture);
-        vectorZero.z = float.Parse(ary[2].ToString(), CultureInfo.InvariantCulture);
+        vector.x = float.Parse(ary[0], CultureInfo.InvariantCulture);
+        vector.y = float.Parse(ary[1], CultureInfo.InvariantCulture);
+        vector.z = float.Parse(ary[2], CultureInfo.InvariantCulture);
 
-        return vectorZero;
+        return vector;
     }
 }

@@ -66,7 +66,7 @@ public class MenuTests
 
             game.Run("back", "click ButtonRight");
             Assert.True(game.Host.IsQuitting);
-            Assert.Equal(EGameMode.NONE, CGameSetting.GetInterrupGame());
+            Assert.Equal(EGameMode.NONE, CGameSetting.GetInterruptGame());
         }
     }
 }
